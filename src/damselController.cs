@@ -51,7 +51,8 @@ public class damselController : MonoBehaviour
             isAlreadyMoving = true;
             
             // randNum 1 walks right and 0 walks left. Each branch sets velocity only while she is
-            // inside its limit.
+            // inside its limit; past it she stands, so she stays between the limits.
+            GetComponent<Rigidbody2D>().velocity = new Vector2(0, 0);
             if (randNum == 1 && transform.position.x <= maxScreenWidth - 1)
             {
                 GetComponent<Rigidbody2D>().velocity = new Vector2(damselSpeed, 0);
