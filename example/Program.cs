@@ -53,7 +53,7 @@ public static class Program
         }
     }
 
-    /// <summary>wait S: run S seconds; click X Y: the left button at screen pixel X Y for one step; press NAME: press a button.</summary>
+    /// <summary>wait S: run S seconds; click X Y: the left button at screen pixel X Y for one frame, then a step; press NAME: press a button.</summary>
     public static void Do(string line)
     {
         var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -64,6 +64,7 @@ public static class Program
                 break;
             case "click":
                 Input.Click(float.Parse(words[1]), float.Parse(words[2]));
+                Engine.Frame();
                 Engine.Step();
                 break;
             case "press" when GameObject.Find(words[1])?.GetComponent<Button>() is Button button:

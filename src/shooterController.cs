@@ -21,6 +21,7 @@ public class shooterController : MonoBehaviour
     private bool isJumping;
     private GameObject bulletClone;
     private float timeSinceLastBullet;
+    private bool isClicked;
 
     //---Check Jumping Status
     void OnTriggerEnter2D(Collider2D other)
@@ -37,13 +38,22 @@ public class shooterController : MonoBehaviour
         shooterAnimator = GetComponent<Animator>();
     }
 
+    //---Keep the click for the next physics step, as a frame may pass without one
+    void Update()
+    {
+        if (Input.GetMouseButtonDown(0))
+        {
+            isClicked = true;
+        }
+    }
+
     void FixedUpdate()
     {
         //---Always have the shooting pose OFF
         shooterAnimator.SetBool("isShooting", false);
         
         //---Handle Input Button/Mouse click
-        if (Input.GetMouseButtonDown(0) && !isJumping)
+        if (isClicked && !isJumping)
         {
             //---Save the Mouse position on the Screen
             Vector3 screenVector = Input.mousePosition;
@@ -103,6 +113,7 @@ public class shooterController : MonoBehaviour
                 }
             }
         }
+        isClicked = false;
         // Inside FixedUpdate, Time.deltaTime returns the fixed step, so the timer counts physics
         // time.
         timeSinceLastBullet += Time.deltaTime;

@@ -220,7 +220,7 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
 
-        /// <summary>The host presses the left button at a screen pixel; it is down for the next step only.</summary>
+        /// <summary>The host presses the left button at a screen pixel; it is down for the next frame only.</summary>
         public static void Click(float x, float y)
         {
             mousePosition = new Vector3(x, y, 0);
@@ -307,6 +307,13 @@ namespace UnityEngine
                 destroys.Remove(d);
                 Kill(d.target);
             }
+            Input.Release();
+        }
+
+        /// <summary>A frame drawn between two physics steps, as at a high frame rate: Update runs, and no time passes.</summary>
+        public static void Frame()
+        {
+            Send("Update");
             Input.Release();
         }
 
