@@ -53,7 +53,6 @@ public class bulletController : MonoBehaviour
     {
         //---SAVE position of Destroyed Rock
         Vector3 position = other.transform.position;
-        Vector3 velocity = other.GetComponent<Rigidbody2D>().velocity;
         
         //---Destroy the Rock
         Destroy(other.gameObject);
