@@ -8,7 +8,7 @@ public class damselController : MonoBehaviour
     public int lives = 3;
 
     private Vector3 upperCameraCorner;
-    private Vector3 targetWidth;
+    private Vector3 targetScreenSize;
     private float maxScreenWidth;
     private int randNum;
     private float randNumWalkTime;
@@ -27,8 +27,8 @@ public class damselController : MonoBehaviour
         upperCameraCorner = new Vector3(Screen.width, Screen.height, 0);
         // Gives the world x of the screen's right edge. Walking is kept between half of it plus
         // 0.2 and it minus 1.
-        targetWidth = cam.ScreenToWorldPoint(upperCameraCorner);
-        maxScreenWidth = targetWidth.x;
+        targetScreenSize = cam.ScreenToWorldPoint(upperCameraCorner);
+        maxScreenWidth = targetScreenSize.x;
         
         //---Collision Detector
         isAlreadyMoving = false;
